@@ -37,7 +37,7 @@ public class demo : MonoBehaviour
 	static public bool useNarrowScreen = true;
 
     static public float trLevel = 1.0f;
-    static public bool newRoll = true;
+    static public bool newRoll = false;
     static public float rollTm = 0.0f;
     public const int MAX_DICE_NUMBER = 120;
 	
@@ -169,7 +169,7 @@ public class demo : MonoBehaviour
 
     private float tapTm;
     private bool tapped;
-    private float ts;
+    private float ts = 1.0f;
 	private void Start()
 	{
 		pSize = plane.transform.localScale;
@@ -206,8 +206,8 @@ public class demo : MonoBehaviour
                 {
 					menuPanel.SetActiveRecursively(false);
                 }
-				// ts holds the time scale saved on entering pause or menu; it starts at 0, so
-				// entering roll before any pause would stop time.
+				// ts holds the time scale saved on entering pause or menu; it starts at normal
+				// time, so entering roll before any pause keeps time running.
 				Time.timeScale = ts;
                 if (mode == MODE_REMOVE)
                 {
@@ -414,8 +414,7 @@ public class demo : MonoBehaviour
         tbl.loadTablesState(t);
         dice.loadCurrentTables(PlayerPrefs.GetString("cTables"));
         this.setActiveTable(PlayerPrefs.GetInt("active_table", 1));
-        // An empty history string splits into one empty entry, not an empty list.
-        this.history = new List<string>(PlayerPrefs.GetString("history").Split(';'));
+        this.history = new List<string>(PlayerPrefs.GetString("history").Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
     }
 
     protected System.Collections.Generic.Dictionary<string, Sprite> controlsSprites = new System.Collections.Generic.Dictionary<string,Sprite>();
@@ -840,14 +839,14 @@ public class demo : MonoBehaviour
                 temp.renderer.material = Resources.Load("Materials/coin_" + Dice2.color + "_mat") as Material;
             }
             // A mostly level swipe of at least 20% of screen width over the table cycles
-            // backgrounds 1 to 12 with wraparound, based on table 1's texture, which must parse as
-            // a number.
+            // backgrounds 1 to 12 with wraparound, based on the active table's texture, which must
+            // parse as a number.
             if ((Mathf.Abs(accel.x / w) >= 0.2f) && (Mathf.Abs(accel.y / h) <= 0.1f))
             {
                 pt = Camera.main.ScreenToViewportPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
                 if ((pt.x >= 0.0f) && (pt.x <= 1.0f) && (pt.y >= 0.15f) && (pt.y <= 0.9f))
                 {
-                    int t = int.Parse(tables.tableList[1].textureName);
+                    int t = int.Parse(tables.tableList[demo.table].textureName);
                     if (Mathf.Sign(accel.x) < 0)
                     {
                         tbl.setTableBG(((t % 12) + 1).ToString());
@@ -1152,8 +1151,8 @@ public class demo : MonoBehaviour
 
     /// <summary>
     /// Waits for the dice on the active table to stop, then reads every awake die on that table
-    /// group by group; totals are computed but no group string is built or shown here, and the
-    /// routine ends by waking every die on the table.
+    /// group by group, shows the result through guitext.total and, after a real roll, adds it to
+    /// history; the routine ends by waking every die on the table.
     /// </summary>
     private IEnumerator Results()
     {
@@ -1205,9 +1204,16 @@ public class demo : MonoBehaviour
 			{
 				continue;
 			}
-			string res = n.ToString();
+			string res = n.ToString() + " " + dGroup[0] + ": " + String.Join(" ", s.ToArray());
+			rollDetails += res + ", ";
 			grSumm = v.Sum();
 			total += grSumm;
+		}
+		guitext.total = (showFullInfo ? rollDetails : String.Empty) + (showTotal ? "total " + total : String.Empty);
+		if (newRoll)
+		{
+			newRoll = false;
+			history.Add((showDate ? DateTime.Now.ToString("yyyy-MM-dd HH:mm ") : String.Empty) + rollDetails + "total " + total);
 		}
 		Dice.unsleepAllDice(demo.table);
     }
