@@ -65,8 +65,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity;
         public bool isKinematic;
+        private Vector3 velocity, angularVelocity;
         private bool sleeping = true, moving;
 
         // Forces and torques act as impulses on a body of unit mass; a kinematic body takes none.
@@ -85,7 +85,6 @@ namespace UnityEngine
         }
 
         public bool IsSleeping() { return sleeping; }
-        public void WakeUp() { sleeping = false; }
 
         /// <summary>
         /// One physics step: the body turns by its angular velocity and both velocities damp. When a

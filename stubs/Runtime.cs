@@ -14,7 +14,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time, deltaTime, timeScale = 1;
+        public static float time, timeScale = 1;
     }
 
     public static class Screen
@@ -226,8 +226,7 @@ namespace UnityEngine
                 b.started = true;
                 Call(b, "Start");
             }
-            Time.deltaTime = dt * Time.timeScale;
-            Time.time += Time.deltaTime;
+            Time.time += dt * Time.timeScale;
             while (fixedTime + fixedDeltaTime <= Time.time)
             {
                 fixedTime += fixedDeltaTime;
