@@ -139,8 +139,8 @@ public class JobTests
         g.Do("key F6");
         Assert.Equal(2, g.Coins.Count);
         Assert.Equal("5", tables.tableList[2].textureName);
-        g.Do("down 900 1690", "up 300 1690");
-        Assert.Equal("6", tables.tableList[2].textureName);
+        g.Do("send setTableBG 8", "down 900 1690", "up 300 1690");
+        Assert.Equal("9", tables.tableList[2].textureName);
         Assert.Equal("5", tables.tableList[1].textureName);
         for (int i = 0; i < 6; i++) g.Do("key F1");
         Assert.Equal(1, demo.table);
