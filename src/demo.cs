@@ -123,20 +123,18 @@ public class demo : MonoBehaviour
             wall4.transform.localPosition = new Vector3(0, 2, -14.8f);
             if (isAds)
             {
-                // adsHeight and h are ints, so 20*adsHeight/h is integer division and gives 0
-                // until the ads take the whole height; the narrow screen branch below then
-                // overwrites wall1 in any case.
-                wall1.transform.localPosition = new Vector3(10 - 20 * (adsHeight) / (h), 2, 0);
+                // The narrow screen branch below overwrites wall1 in any case.
+                wall1.transform.localPosition = new Vector3(10 - 20f * (adsHeight) / (h), 2, 0);
             }
 			if (useNarrowScreen)
 			{
 				wall1.transform.localPosition = new Vector3(8.1f, 2, 0);
-				wall3.transform.localPosition = new Vector3(-7.5f + 20 * (adsHeight) / (h), 2, 0);
+				wall3.transform.localPosition = new Vector3(-7.5f + 20f * (adsHeight) / (h), 2, 0);
 			}
 			else
 			{
 				wall1.transform.localPosition = new Vector3(10, 2, 0);
-            	wall3.transform.localPosition = new Vector3(-10 + 20 * (adsHeight) / (h), 2, 0);
+            	wall3.transform.localPosition = new Vector3(-10 + 20f * (adsHeight) / (h), 2, 0);
 			}
 			
 			// Scales the table depth by the aspect ratio; 1920x1080 gives a factor of about 1.78.
@@ -919,8 +917,8 @@ public class demo : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the button in and sets the pressed flag after a yield, so a second press in the same
-    /// frame is not blocked; btnRelease reverses it.
+    /// Sets the pressed flag before the yield, so a release in the next frame finds it, and moves
+    /// the button in; btnRelease reverses it.
     /// </summary>
     private IEnumerator btnPress(string bntName)
     {
@@ -932,24 +930,24 @@ public class demo : MonoBehaviour
                 float dx = 0.05f;
                 float dy = 0.0f;
                 float dz = -0.15f;
+                isPlusBtnPresssed = true;
                 for (int i = 0; i < steps; i++)
                 {
                     btn.transform.Translate(new Vector3(dx / steps, dy / steps, dz / steps));
                     yield return new WaitForSeconds(0.001f);
                 }
-                isPlusBtnPresssed = true;
                 break;
             case "minus":
                 btn = GameObject.Find("minus");
                 dx = 0.05f;
                 dy = 0.0f;
                 dz = -0.16f;
+                isMinusBtnPresssed = true;
                 for (int i = 0; i < steps; i++)
                 {
                     btn.transform.Translate(new Vector3(dx / steps, dy / steps, dz / steps));
                     yield return new WaitForSeconds(0.001f);
                 }
-                isMinusBtnPresssed = true;
                 break;
         }
     }
@@ -988,12 +986,13 @@ public class demo : MonoBehaviour
     
     /// <summary>
     /// Turns off the floor and wall3 only for the raycast so taps reach dice and buttons behind
-    /// them, then turns them back on; both must be restored before returning or they stay inactive.
+    /// them, then puts them back as they were; both must be restored before returning.
     /// </summary>
     private RaycastHit onPoint()
     {
         GameObject cm = rollCamera;
 		GameObject wall = wall3;
+		bool floorOn = (floor != null) && floor.active;
 		if (floor != null)
 		{
 			floor.active = false;
@@ -1015,7 +1014,7 @@ public class demo : MonoBehaviour
         Physics.Raycast(cm.camera.ScreenPointToRay(touchPosition), out tmp2);
 		if (floor != null)
 		{
-			floor.active = true;
+			floor.active = floorOn;
 		}
 		if (wall != null)
 		{
@@ -1032,6 +1031,7 @@ public class demo : MonoBehaviour
     {
         GameObject cm = GameObject.Find("Camera");
         GameObject wall = wall3;
+		bool floorOn = (floor != null) && floor.active;
 		if (floor != null)
 		{
 			floor.active = false;
@@ -1053,7 +1053,7 @@ public class demo : MonoBehaviour
         Physics.Raycast(cm.camera.ScreenPointToRay(touchPosition), out tmp2);
 		if (floor != null)
 		{
-			floor.active = true;
+			floor.active = floorOn;
 		}
 		if (wall != null)
 		{
