@@ -183,8 +183,8 @@ public class demo : MonoBehaviour
     private string selname = null;
     private Vector2 touchStartPos;
     private float touchStartTime;
-    private bool isPlusBtnPresssed = false;
-    private bool isMinusBtnPresssed = false;
+    private bool isPlusBtnPressed = false;
+    private bool isMinusBtnPressed = false;
 
 	/// <summary>
 	/// Switches between roll, pause and menu. Order matters: leaving pause or menu restores the
@@ -732,7 +732,7 @@ public class demo : MonoBehaviour
                 switch (s)
                 {
                     case "minus":
-                        if (isMinusBtnPresssed == false)
+                        if (isMinusBtnPressed == false)
                         {
                             dice.removeDie();
                             StartCoroutine(btnPress("minus"));
@@ -743,7 +743,7 @@ public class demo : MonoBehaviour
                         }
                         break;
                     case "plus":
-                        if (isPlusBtnPresssed == false)
+                        if (isPlusBtnPressed == false)
                         {
                             setDieColor("-1;" + Dice2.color);
                             this.dice.addDie(@"coin-" + Dice2.color);
@@ -770,11 +770,11 @@ public class demo : MonoBehaviour
         }
         if (Input.GetMouseButtonUp(0) && demo.mode == MODE_ROLL)
         {
-            if (isPlusBtnPresssed)
+            if (isPlusBtnPressed)
             {
                 StartCoroutine(btnRelease("plus"));
             }
-            if (isMinusBtnPresssed)
+            if (isMinusBtnPressed)
             {
                 StartCoroutine(btnRelease("minus"));
             }
@@ -920,17 +920,17 @@ public class demo : MonoBehaviour
     /// Sets the pressed flag before the yield, so a release in the next frame finds it, and moves
     /// the button in; btnRelease reverses it.
     /// </summary>
-    private IEnumerator btnPress(string bntName)
+    private IEnumerator btnPress(string btnName)
     {
         int steps = 1;
-        switch (bntName)
+        switch (btnName)
         {
             case "plus":
                 GameObject btn = GameObject.Find("plus");
                 float dx = 0.05f;
                 float dy = 0.0f;
                 float dz = -0.15f;
-                isPlusBtnPresssed = true;
+                isPlusBtnPressed = true;
                 for (int i = 0; i < steps; i++)
                 {
                     btn.transform.Translate(new Vector3(dx / steps, dy / steps, dz / steps));
@@ -942,7 +942,7 @@ public class demo : MonoBehaviour
                 dx = 0.05f;
                 dy = 0.0f;
                 dz = -0.16f;
-                isMinusBtnPresssed = true;
+                isMinusBtnPressed = true;
                 for (int i = 0; i < steps; i++)
                 {
                     btn.transform.Translate(new Vector3(dx / steps, dy / steps, dz / steps));
@@ -952,10 +952,10 @@ public class demo : MonoBehaviour
         }
     }
 
-    private IEnumerator btnRelease(string bntName)
+    private IEnumerator btnRelease(string btnName)
     {
         int steps = 1;
-        switch (bntName)
+        switch (btnName)
         {
             case "plus":
                 GameObject btn = GameObject.Find("plus");
@@ -967,7 +967,7 @@ public class demo : MonoBehaviour
                     btn.transform.Translate(new Vector3(dx / steps, dy / steps, dz / steps));
                     yield return new WaitForSeconds(0.001f);
                 }
-                isPlusBtnPresssed = false;
+                isPlusBtnPressed = false;
                 break;
             case "minus":
                 btn = GameObject.Find("minus");
@@ -979,7 +979,7 @@ public class demo : MonoBehaviour
                     btn.transform.Translate(new Vector3(dx / steps, dy / steps, dz / steps));
                     yield return new WaitForSeconds(0.001f);
                 }
-                isMinusBtnPresssed = false;
+                isMinusBtnPressed = false;
                 break;
         }
     }
@@ -1010,8 +1010,8 @@ public class demo : MonoBehaviour
 		{
 			touchPosition = Input.mousePosition;
 		}
-		RaycastHit tmp2 = new RaycastHit();
-        Physics.Raycast(cm.camera.ScreenPointToRay(touchPosition), out tmp2);
+		RaycastHit hit;
+        Physics.Raycast(cm.camera.ScreenPointToRay(touchPosition), out hit);
 		if (floor != null)
 		{
 			floor.active = floorOn;
@@ -1020,7 +1020,7 @@ public class demo : MonoBehaviour
 		{
 			wall.active = true;
 		}
-        return tmp2;
+        return hit;
     }
 
     /// <summary>
@@ -1049,8 +1049,8 @@ public class demo : MonoBehaviour
 		{
 			touchPosition = Input.mousePosition;
 		}
-		RaycastHit tmp2 = new RaycastHit();
-        Physics.Raycast(cm.camera.ScreenPointToRay(touchPosition), out tmp2);
+		RaycastHit hit;
+        Physics.Raycast(cm.camera.ScreenPointToRay(touchPosition), out hit);
 		if (floor != null)
 		{
 			floor.active = floorOn;
@@ -1059,7 +1059,7 @@ public class demo : MonoBehaviour
 		{
 			wall.active = true;
 		}
-        return tmp2;
+        return hit;
     }
 
     public void loadBG(string bgName)
@@ -1070,7 +1070,7 @@ public class demo : MonoBehaviour
     private RaycastHit onPoint4()
     {
         Vector3 p = Input.mousePosition;
-        RaycastHit hit = new RaycastHit();
+        RaycastHit hit;
         Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit);
         return hit;
     }
