@@ -238,8 +238,7 @@ public class demo : MonoBehaviour
 				// first.
 				if ((adsHeight == 0) || DontShowRemoveAdsOpt)
                 {
-                    GameObject tmp = GameObject.Find("_removeadsBtn");
-                    tmp.SetActiveRecursively(false);
+                    GameObject.Find("_removeadsBtn").SetActiveRecursively(false);
                 }
 				floor.active = true;
 				break;
@@ -269,8 +268,7 @@ public class demo : MonoBehaviour
         }
 		StartCoroutine("Results");
 		SetMode(MODE_ROLL);
-		GameObject temp = GameObject.Find("coinModel");
-        temp.renderer.material = Resources.Load("Materials/coin_" + clr + "_mat") as Material;
+		GameObject.Find("coinModel").renderer.material = Resources.Load("Materials/coin_" + clr + "_mat") as Material;
 	}
 
     public void setDiceColor()
@@ -371,13 +369,10 @@ public class demo : MonoBehaviour
     /// </summary>
     void SaveState()
     {
-        string t = tbl.getTablesState();
-		string d = dice.getDiceTypes();
-		string c = tbl.getBGs();
         PlayerPrefs.SetString("diceColor", Dice2.color);
-        PlayerPrefs.SetString("tables", t);
-        PlayerPrefs.SetString("dice_types", d);
-		PlayerPrefs.SetString("tables_BG", c);
+        PlayerPrefs.SetString("tables", tbl.getTablesState());
+        PlayerPrefs.SetString("dice_types", dice.getDiceTypes());
+		PlayerPrefs.SetString("tables_BG", tbl.getBGs());
         PlayerPrefs.SetString("dGroups", dice.getDiceGroups());
         PlayerPrefs.SetInt("active_table", table);
 		PlayerPrefs.SetInt("bundle_version", CODE_VERSION);
@@ -398,18 +393,12 @@ public class demo : MonoBehaviour
 			PlayerPrefs.DeleteAll();
 		}
         Dice2.color = PlayerPrefs.GetString("diceColor", "25cents");
-        GameObject temp = GameObject.Find("coinModel");
-        temp.renderer.material = Resources.Load("Materials/coin_" + Dice2.color + "_mat") as Material;
-        string d = PlayerPrefs.GetString("dice_types");
-        string g = PlayerPrefs.GetString("dGroups");
-        string d1 = PlayerPrefs.GetString("dice");
-        string t = PlayerPrefs.GetString("tables");
-		string bg = PlayerPrefs.GetString("tables_BG");
-        dice.loadDiceTypes(d);
+        GameObject.Find("coinModel").renderer.material = Resources.Load("Materials/coin_" + Dice2.color + "_mat") as Material;
+        dice.loadDiceTypes(PlayerPrefs.GetString("dice_types"));
 		tbl.loadSavedTables(PlayerPrefs.GetString("sTables"));
-		tbl.loadBGs(bg);
-        dice.loadDiceGroups(g);
-        tbl.loadTablesState(t);
+		tbl.loadBGs(PlayerPrefs.GetString("tables_BG"));
+        dice.loadDiceGroups(PlayerPrefs.GetString("dGroups"));
+        tbl.loadTablesState(PlayerPrefs.GetString("tables"));
         dice.loadCurrentTables(PlayerPrefs.GetString("cTables"));
         this.setActiveTable(PlayerPrefs.GetInt("active_table", 1));
         this.history = new List<string>(PlayerPrefs.GetString("history").Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
@@ -705,15 +694,12 @@ public class demo : MonoBehaviour
         // F2 also resets the camera, after the time scale toggle above.
         if (Input.GetKeyDown(KeyCode.F2))
         {
-            GameObject tmp = rollCamera;
-            tmp.transform.position = new Vector3(0, 30, 0);
+            rollCamera.transform.position = new Vector3(0, 30, 0);
             return;
         }
-		int touchCount = Input.touchCount;
         if (Input.GetMouseButtonDown(0) && demo.mode == MODE_ROLL)
         {
-            RaycastHit hit;
-            hit = onPoint2();
+            RaycastHit hit = onPoint2();
 
             if (dm.isActive())
             {
@@ -727,9 +713,7 @@ public class demo : MonoBehaviour
             hit = onPoint();
             if ((hit.transform != null) && (hit.transform.tag == "button"))
             {
-                string s;
-                s = hit.transform.name;
-                switch (s)
+                switch (hit.transform.name)
                 {
                     case "minus":
                         if (isMinusBtnPressed == false)
@@ -788,8 +772,7 @@ public class demo : MonoBehaviour
             {
                 if (!useFreeze)
                 {
-                    GameObject go = GameObject.Find(selname);
-                    Die d = (Die)go.GetComponent(typeof(Die));
+                    Die d = GameObject.Find(selname).GetComponent<Die>();
                     if (!d.isFrozen && !dm.isActive())
                     {
                         // A drag longer than twice the square root of save_dim counts as a move,
@@ -833,8 +816,7 @@ public class demo : MonoBehaviour
                 {
                     Dice2.color = Dice.coinTypes[(c - 1 + Dice.coinTypes.Length) % Dice.coinTypes.Length];
                 }
-                GameObject temp = GameObject.Find("coinModel");
-                temp.renderer.material = Resources.Load("Materials/coin_" + Dice2.color + "_mat") as Material;
+                GameObject.Find("coinModel").renderer.material = Resources.Load("Materials/coin_" + Dice2.color + "_mat") as Material;
             }
             // A mostly level swipe of at least 20% of screen width over the table cycles
             // backgrounds 1 to 12 with wraparound, based on the active table's texture, which must
@@ -899,8 +881,7 @@ public class demo : MonoBehaviour
                 // A drag beyond about 32 pixels drags the selected die under the finger.
                 if (accel.sqrMagnitude > 1000f)
                 {
-                    GameObject temp = GameObject.Find(selname);
-                    temp.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, rollCamera.transform.localPosition.y));
+                    GameObject.Find(selname).transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, rollCamera.transform.localPosition.y));
                     return;
                 }
             }
@@ -990,16 +971,14 @@ public class demo : MonoBehaviour
     /// </summary>
     private RaycastHit onPoint()
     {
-        GameObject cm = rollCamera;
-		GameObject wall = wall3;
 		bool floorOn = (floor != null) && floor.active;
 		if (floor != null)
 		{
 			floor.active = false;
 		}
-		if (wall != null)
+		if (wall3 != null)
 		{
-			wall.active = false;
+			wall3.active = false;
 		}
 		Vector3 touchPosition;
 		if (Input.touchCount > 0)
@@ -1011,14 +990,14 @@ public class demo : MonoBehaviour
 			touchPosition = Input.mousePosition;
 		}
 		RaycastHit hit;
-        Physics.Raycast(cm.camera.ScreenPointToRay(touchPosition), out hit);
+        Physics.Raycast(rollCamera.camera.ScreenPointToRay(touchPosition), out hit);
 		if (floor != null)
 		{
 			floor.active = floorOn;
 		}
-		if (wall != null)
+		if (wall3 != null)
 		{
-			wall.active = true;
+			wall3.active = true;
 		}
         return hit;
     }
@@ -1030,15 +1009,14 @@ public class demo : MonoBehaviour
     private RaycastHit onPoint2()
     {
         GameObject cm = GameObject.Find("Camera");
-        GameObject wall = wall3;
 		bool floorOn = (floor != null) && floor.active;
 		if (floor != null)
 		{
 			floor.active = false;
 		}
-		if (wall != null)
+		if (wall3 != null)
 		{
-			wall.active = false;
+			wall3.active = false;
 		}
 		Vector3 touchPosition;
 		if (Input.touchCount > 0)
@@ -1055,9 +1033,9 @@ public class demo : MonoBehaviour
 		{
 			floor.active = floorOn;
 		}
-		if (wall != null)
+		if (wall3 != null)
 		{
-			wall.active = true;
+			wall3.active = true;
 		}
         return hit;
     }
@@ -1169,12 +1147,9 @@ public class demo : MonoBehaviour
         for (int i = 0; i < Dice.dGroups.Count; i++)
         {
             string[] dGroup = ((string)Dice.dGroups[i]).Split(';');
-            int grSumm = 0;
-            String gMod = String.Empty;
             int n = 0;
 			List<string> s = new List<string>();
 			List<int> v = new List<int>();
-            int nn = 0;
             foreach (KeyValuePair<string, RollingDie> rDie in Dice.diceList)
             {
                 if ((rDie.Value.grp == i) &&
@@ -1204,10 +1179,8 @@ public class demo : MonoBehaviour
 			{
 				continue;
 			}
-			string res = n.ToString() + " " + dGroup[0] + ": " + String.Join(" ", s.ToArray());
-			rollDetails += res + ", ";
-			grSumm = v.Sum();
-			total += grSumm;
+			rollDetails += n.ToString() + " " + dGroup[0] + ": " + String.Join(" ", s.ToArray()) + ", ";
+			total += v.Sum();
 		}
 		guitext.total = (showFullInfo ? rollDetails : String.Empty) + (showTotal ? "total " + total : String.Empty);
 		if (newRoll)
