@@ -103,7 +103,7 @@ public class demo : MonoBehaviour
 			wall1.transform.position = new Vector3(0, 2, -10.36f);
             // Moves the far wall in by the share of the screen height taken by ads: a 160 px
             // banner on a 1920 px screen moves it 30.72*160/1920, about 2.56 units.
-            wall3.transform.position = new Vector3(0, 2, 15.36f - 30.72f * (adsHeight) / (h));
+            wall3.transform.position = new Vector3(0, 2, 15.36f - 30.72f * adsHeight / h);
             urBound = rollCamera.camera.ViewportToWorldPoint(new Vector3(1, 1, 33));
             floor.transform.position = new Vector3(0, 3.5f + dieSize, 0);
 		}
@@ -124,17 +124,17 @@ public class demo : MonoBehaviour
             if (isAds)
             {
                 // The narrow screen branch below overwrites wall1 in any case.
-                wall1.transform.localPosition = new Vector3(10 - 20f * (adsHeight) / (h), 2, 0);
+                wall1.transform.localPosition = new Vector3(10 - 20f * adsHeight / h, 2, 0);
             }
 			if (useNarrowScreen)
 			{
 				wall1.transform.localPosition = new Vector3(8.1f, 2, 0);
-				wall3.transform.localPosition = new Vector3(-7.5f + 20f * (adsHeight) / (h), 2, 0);
+				wall3.transform.localPosition = new Vector3(-7.5f + 20f * adsHeight / h, 2, 0);
 			}
 			else
 			{
 				wall1.transform.localPosition = new Vector3(10, 2, 0);
-            	wall3.transform.localPosition = new Vector3(-10 + 20f * (adsHeight) / (h), 2, 0);
+            	wall3.transform.localPosition = new Vector3(-10 + 20f * adsHeight / h, 2, 0);
 			}
 			
 			// Scales the table depth by the aspect ratio; 1920x1080 gives a factor of about 1.78.
@@ -283,7 +283,7 @@ public class demo : MonoBehaviour
 	private void setAds(string adsHeight)
 	{
 		demo.adsHeight = int.Parse(adsHeight);
-		wall3.transform.position = new Vector3(0, 2, 15.36f - 30.72f*(demo.adsHeight)/(h));
+		wall3.transform.position = new Vector3(0, 2, 15.36f - 30.72f * demo.adsHeight / h);
 	}
     
     public void setBackground()
@@ -404,7 +404,7 @@ public class demo : MonoBehaviour
         this.history = new List<string>(PlayerPrefs.GetString("history").Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
     }
 
-    protected System.Collections.Generic.Dictionary<string, Sprite> controlsSprites = new System.Collections.Generic.Dictionary<string,Sprite>();
+    protected Dictionary<string, Sprite> controlsSprites = new Dictionary<string, Sprite>();
 
     /// <summary>
     /// Runs before Start, so saved state is loaded before launch links to the Android activity.
@@ -730,7 +730,7 @@ public class demo : MonoBehaviour
                         if (isPlusBtnPressed == false)
                         {
                             setDieColor("-1;" + Dice2.color);
-                            this.dice.addDie(@"coin-" + Dice2.color);
+                            this.dice.addDie("coin-" + Dice2.color);
                             StartCoroutine(btnPress("plus"));
                             if (!waiting)
                             {
@@ -777,10 +777,7 @@ public class demo : MonoBehaviour
                     {
                         // A drag longer than twice the square root of save_dim counts as a move,
                         // not a tap, so the die is not kicked.
-                        if (accel.sqrMagnitude > 4*Dice.save_dim)
-                        {
-                        }
-                        else
+                        if (accel.sqrMagnitude <= 4*Dice.save_dim)
                         {
 							d.kickDie();
                         }
@@ -833,7 +830,7 @@ public class demo : MonoBehaviour
                     }
                     else
                     {
-                        tbl.setTableBG(((t > 1 ? t - 1 : 12)).ToString());
+                        tbl.setTableBG((t > 1 ? t - 1 : 12).ToString());
                     }
                 }
                 return;
