@@ -4,8 +4,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// One test a job of ../shared/jobs.md, through the example's scene and commands.
-public class JobTests
+// What the player does, through the example's scene and commands.
+public class PlayTests
 {
     static void Near(Vector3 expected, Vector3 actual)
     {
